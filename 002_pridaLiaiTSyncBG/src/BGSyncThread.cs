@@ -336,8 +336,9 @@ namespace pridaLia.iTSyncBG
 					{
 						// Keeps at most keepToSkipLength-1 previous runs, so with the new one
 						// there are keepToSkipLength in total. For example, LAST_10 keeps 9 old
-						// records plus the current one.
-						while ((i <= length) && (count < (keepToSkipLength - 1)))
+						// records plus the current one. The first chunk is the text before the
+						// first marker, so it is counted too.
+						while ((i <= length) && (count < keepToSkipLength))
 						{
 							length1 = length - i;
 							int indexOfNextLogEntry = prevLogEntries.IndexOf(longDeliminator, i, length1);

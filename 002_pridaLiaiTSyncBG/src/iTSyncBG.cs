@@ -203,7 +203,10 @@ namespace pridaLia.iTSyncBG
 			Application.EnableVisualStyles();
 			Application.DoEvents();
 
-			Application.Run(new iTSyncBG());
+			// An unregistered copy closes, and so disposes, the form in its constructor.
+			iTSyncBG form = new iTSyncBG();
+			if (!form.IsDisposed)
+				Application.Run(form);
 		}
 
 
