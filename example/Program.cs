@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Threading;
 using pridaLia.iTSync_Core.General;

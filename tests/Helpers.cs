@@ -10,7 +10,7 @@ using Xunit;
 namespace iTSync.Tests
 {
 	/// <summary>
-	/// A progress sink that records the last text and can ask for an abort.
+	/// A progress sink that can ask for an abort.
 	/// </summary>
 	public class Wait : IWaitCallback
 	{
