@@ -36,7 +36,6 @@ namespace pridaLia.iTSyncBG
 			InitializeComponent();
 
 			this.mainPrefOptions = mainPrefOptions;
-			this.prefOptions.removeDeadTracksFirst = prefOptions.removeDeadTracksFirst;
 
 			Fill(cboUpdateFreq, typeof(UPDATE_FREQ), prefOptions.updateFreq);
 			Fill(cboFileSize, typeof(ADD_FILE_SIZES), prefOptions.fileSizesToAdd);
