@@ -91,6 +91,8 @@ namespace iTSync.Tests
 
 			Assert.Equal("Nothing to Report", Report(history, null, file).LogString.Trim());
 			Assert.Equal("Nothing to Report", Report("no entry\r\n", new ArrayList {Track("Alpha")}, file).LogString.Trim());
+			Assert.StartsWith("ERROR During Composition of an iTSync Report",
+				Report(history, new ArrayList {Track("Alpha")}, Path.Combine(file, "report.txt")).LogString);
 		}
 	}
 }

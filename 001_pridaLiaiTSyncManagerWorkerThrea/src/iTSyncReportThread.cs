@@ -51,11 +51,9 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
             //Setup counter for key track information.
             int count = 0;
 
-            //New File Stream for the log page
-            FileStream fileStream = new FileStream(_fileLocation, FileMode.Create);
-
-            //The text writer ojbect for writing to a log file
-            StreamWriter textWriter = new StreamWriter(fileStream);
+            //The text writer ojbect for writing to a log file, opened in the try below so that a
+            //file that cannot be written is reported like any other error
+            StreamWriter textWriter = null;
 
             //Date Object for printing the current date and time report was created
             DateTime rightnow = DateTime.Now;
@@ -73,6 +71,10 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
             //Put track information into listbox if it exists
             try
             {
+                //New File Stream for the log page
+                FileStream fileStream = new FileStream(_fileLocation, FileMode.Create);
+                textWriter = new StreamWriter(fileStream);
+
                 if (_trackCollection != null)
                     _trackCollection.Sort(new SortBySongNameClass());
                 else
@@ -200,8 +202,9 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
             finally
             {
                 // Closing the writer also closes the underlying file stream, flushing what was
-                // written.
-                textWriter.Close();
+                // written. It is null when the file could not be opened.
+                if (textWriter != null)
+                    textWriter.Close();
                 // The handler is always invoked, on the pool thread, after the file is closed; any
                 // form it updates must marshal to the UI thread itself.
                 _OnProcessingFinished(this, new FinishedProcessingEventArgs(buffer.ToString(), false));
