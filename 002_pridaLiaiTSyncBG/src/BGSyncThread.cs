@@ -70,6 +70,18 @@ namespace pridaLia.iTSyncBG
 		{
 			set { this._minimumFileSizeToAdd = ConvertFileSize(value); }
 		}
+		public SyncSearchDepth SearchDepth
+		{
+			set { this._searchDepth = value; }
+		}
+		public string[] SearchFileTypes
+		{
+			set { this._searchFileTypes = value; }
+		}
+		public string[] SearchDirs
+		{
+			set { this._searchDirs = value; }
+		}
 
 		#endregion
 
@@ -121,11 +133,19 @@ namespace pridaLia.iTSyncBG
 			ArrayList locTrks = FindTracks(message);			
 			AddTracks(message, locTrks);
 
-			WriteActivityLogFile(message.ToString());
+			// A log that cannot be read or written is noted in the error log, so the flag below
+			// is still cleared and later runs can start.
+			try
+			{
+				WriteActivityLogFile(message.ToString());
+			}
+			catch(Exception e)
+			{
+				SyncGlobals.errorLog.Append("ERROR Writing the Activity Log: " + e.Message + Environment.NewLine);
+			}
 
 			UpdateStatus(100);
-			// The flag is cleared only here. An exception escaping this method leaves Running
-			// true, and Run will then refuse to start again.
+			// The flag is cleared only here.
 			ChangeThreadState(false);
 		}
 
@@ -320,7 +340,7 @@ namespace pridaLia.iTSyncBG
 					}
 
 					// i starts at 1 so the search skips the marker that opens the file. Each chunk
-					// from i-1 up to the next marker is one previous run.
+					// from i-1 up to, but not including, the next marker is one previous run.
 					int i = 1;
 					int length = prevLogEntries.Length;
 					int count = 0;
@@ -355,7 +375,7 @@ namespace pridaLia.iTSyncBG
 							}
 							else
 							{
-								int length2 = indexOfNextLogEntry - i;
+								int length2 = indexOfNextLogEntry - (i - 1);
 								logEntriesToLeave.Append(prevLogEntries.Substring(i - 1, length2));
 								i = indexOfNextLogEntry + 1;
 								count++;

@@ -216,8 +216,9 @@ namespace pridaLia.iTSyncBG
 			_syncTimerCount++;
 
 			// The timer ticks once a minute, so the counter counts minutes. With updateTimes index
-			// 3 the run fires on the 30th tick and the count restarts.
-			if (_syncTimerCount == _syncTimerInterval)
+			// 3 the run fires on the 30th tick and the count restarts; a count already past a
+			// shorter interval chosen in Preferences fires on the next tick.
+			if (_syncTimerCount >= _syncTimerInterval)
 			{
 				// The count resets even when the run below is skipped because iTunes is closed, so
 				// the next try waits a whole interval.
@@ -386,11 +387,13 @@ namespace pridaLia.iTSyncBG
 				settings.SetValue("Options", "searchFileTypes", fileTypes);
 				settings.SetValue("Options", "searchDirectories", searchDirs);
 
-				// Failures are swallowed, so a failed save leaves the previous file as it was.
+				// A failed save leaves the previous file as it was, and the user is told.
 				settings.Save();
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
+				MessageBox.Show("iTSyncBG could not save its preferences: " + ex.Message, "iTSyncBG",
+					MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 		}
 		#endregion
@@ -412,9 +415,11 @@ namespace pridaLia.iTSyncBG
 				prefOptions.searchDirectories = prefsDlg.prefOptions.searchDirectories;
 				prefOptions.syncWheniTunesOpen = prefsDlg.prefOptions.syncWheniTunesOpen;
 				
-				// Only log size and minimum file size are passed to the running bgThread here.
 				bgThread.ActivityLogSize = prefsDlg.prefOptions.logSize;
 				bgThread.MinFileSizeToAdd = (int)prefsDlg.prefOptions.fileSizesToAdd;
+				bgThread.SearchDepth = prefsDlg.prefOptions.searchDepth;
+				bgThread.SearchFileTypes = prefsDlg.prefOptions.searchFileTypes;
+				bgThread.SearchDirs = prefsDlg.prefOptions.searchDirectories;
 
 				// _syncTimerCount is kept, so minutes already counted carry over to the new
 				// interval.
@@ -436,7 +441,8 @@ namespace pridaLia.iTSyncBG
 
 		private void BGForm1_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			if (bgThread.Running)
+			// bgThread and syncTimer are null when the constructor's setup failed.
+			if (bgThread != null && bgThread.Running)
 			{
 				DialogResult dr = MessageBox.Show("A background synchronization is in progress. Are you sure you want to quit?",
 					"Alert",
@@ -454,7 +460,8 @@ namespace pridaLia.iTSyncBG
 
 			// The timer is stopped before saving so no sync starts during shutdown. Settings are
 			// saved only here.
-			this.syncTimer.Dispose();
+			if (this.syncTimer != null)
+				this.syncTimer.Dispose();
 			this.SaveProgramSettings();
 		}
 
@@ -478,13 +485,13 @@ namespace pridaLia.iTSyncBG
 
 		private void UpdateIconToolTip()
 		{
-			// Remaining minutes. Integer division turns 119 into "1 hours" and 180 into "3 hours".
-			// Exactly 60 gets the singular form.
+			// Remaining minutes. Whole hours above one, such as 180, read "3 hours"; 90 or 119 stay
+			// in minutes. Exactly 60 gets the singular form.
 			int updateTime = _syncTimerInterval - _syncTimerCount;
 
 			string toolTipTexttoSet = "iTSyncBG: Next synchronization in ";
 
-			if (updateTime > 60)
+			if (updateTime > 60 && updateTime % 60 == 0)
 			{
 				toolTipTexttoSet += (updateTime/60) + " hours";
 			}
