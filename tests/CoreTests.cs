@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using pridaLia.iTSync_Core.Core;
@@ -161,14 +162,15 @@ namespace iTSync.Tests
 		{
 			return new ArrayList {
 				Track("Tune", "Ann", 300, "c"), Track("Song", "Ann", 100, "a"), Track("Other", "Cat", 5, "x"),
-				Track("song", "Ann", 100, "b"), Track("Tune", "Ann", 300, "c"), Track("Song", "Bob", 200, "a")};
+				Track("song", "Ann", 100, "b"), Track("Tune", "Ann", 300, "c"), Track("Song", "Bob", 200, "a"), Track("Song", "Cat", 100, "d")};
 		}
 
 		[Theory]
-		[InlineData(DuplicateCriteria.Song, 2, 5, 1000)]
+		[InlineData(DuplicateCriteria.Song, 2, 6, 1100)]
 		[InlineData(DuplicateCriteria.SongArtist, 2, 4, 800)]
 		[InlineData(DuplicateCriteria.SongArtistSize, 2, 4, 800)]
-		[InlineData(DuplicateCriteria.SongSizeKind, 2, 4, 800)]
+		[InlineData(DuplicateCriteria.SongSizeKind, 2, 5, 900)]
+		[InlineData(DuplicateCriteria.ArtistSize, 2, 4, 800)]
 		[InlineData(DuplicateCriteria.Path, 2, 4, 900)]
 		public void EachNameGroupIsSplitByTheCriteria(DuplicateCriteria criteria, int unique, int total, double space)
 		{
@@ -211,6 +213,29 @@ namespace iTSync.Tests
 		}
 
 		[Fact]
+		public void TheProgramsFolderDoesNotFollowTheWorkingDirectory()
+		{
+			string appFolder = SyncGlobals.iTSyncAppFolder, start = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = Music.NewFolder();
+			AppDomain started = AppDomain.CreateDomain("started elsewhere", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				started.DoCallBack(ReadAppFolder);
+				Assert.Equal(appFolder, started.GetData("folder"));
+			}
+			finally
+			{
+				AppDomain.Unload(started);
+				Environment.CurrentDirectory = start;
+			}
+		}
+
+		static void ReadAppFolder()
+		{
+			AppDomain.CurrentDomain.SetData("folder", SyncGlobals.iTSyncAppFolder);
+		}
+
+		[Fact]
 		public void SongsWhoseLocationTheLibraryLacksAreMissing()
 		{
 			TrackInfo inLibrary = new TrackInfo();
@@ -241,7 +266,7 @@ namespace iTSync.Tests
 		{
 			TrackInfo rock = new TrackInfo(), two = new TrackInfo();
 			rock.songName = "Rock & <Roll>";
-			two.songName = "Two";
+			two.songName = "Caf\u00e9";
 			string file = Path.Combine(Music.NewFolder(), "out.htm");
 			try
 			{
@@ -254,6 +279,8 @@ namespace iTSync.Tests
 			string html = File.ReadAllText(file);
 			Assert.Contains("Rock &amp; &lt;Roll&gt;", html);
 			Assert.Equal(3, Regex.Matches(html, "<tr").Count);
+			Encoding declared = Encoding.GetEncoding(Regex.Match(html, "charset=([\\w-]+)").Groups[1].Value);
+			Assert.Contains("Caf\u00e9", declared.GetString(File.ReadAllBytes(file)));
 		}
 
 		[Fact]

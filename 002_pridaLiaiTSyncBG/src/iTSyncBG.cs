@@ -34,9 +34,9 @@ namespace pridaLia.iTSyncBG
 		private int _syncTimerCount;
 
 		/// <summary>
-		/// The log path depends on the working directory at startup.
+		/// The log is kept in the program's folder.
 		/// </summary>
-		private readonly string activityLogLocation = Environment.CurrentDirectory + "\\iTSyncBG_Activity.log";
+		private readonly string activityLogLocation = SyncGlobals.iTSyncAppFolder + "\\iTSyncBG_Activity.log";
 		private readonly string VERSION = "1.X";
 
 		public iTSyncBG()

@@ -314,7 +314,7 @@ namespace pridaLia.iTSync_Core.Core
 		}
 
 		/// <summary>
-		/// Only size is compared here; artist is not checked within the name group.
+		/// Artist and size are compared within the name group.
 		/// </summary>
 		private void findArtistSizeDups(ArrayList dupIndexes)
 		{
@@ -332,7 +332,7 @@ namespace pridaLia.iTSync_Core.Core
 					{
 						// Size is a whole value, so sizes must be exactly equal to count as a
 						// match.
-						if (tempTrack.size == track.size)
+						if (String.Compare(tempTrack.artist, track.artist, true) == 0 && tempTrack.size == track.size)
 						{
 							markDuplicate(track, (int)dupIndexes[n]);
 							anyDups = true;

@@ -30,7 +30,7 @@ namespace pridaLia.iTSync_Core.Core
 			{
 				// Song fields are escaped as XML, which also covers the characters HTML treats as
 				// special, so names containing < or & cannot break the table.
-				sw.WriteLine("<html>" + "\n" + "<head>" + "\n" + "	<meta http-equiv='Content-Type' content='text/html; charset=windows-1252'>");
+				sw.WriteLine("<html>" + "\n" + "<head>" + "\n" + "	<meta http-equiv='Content-Type' content='text/html; charset=utf-8'>");
 				sw.WriteLine("	<title>" + encode(title) + " Created by iTSync on " + time.ToString() + "</title>" + "\n" + "</head>");
 				sw.WriteLine("<body>" + "\n" + "	<table border = '1' width = '100%'>");
 
@@ -95,8 +95,8 @@ namespace pridaLia.iTSync_Core.Core
 
 				sw.WriteLine("	</table>" + "\n" + "</body>" + "\n" + "</html>");
 
-				// Opens the file with the program set for it while it is still inside the using
-				// block.
+				// Closed first, so the program set for the file reads the whole page.
+				sw.Close();
 				Process.Start(outputFile);
 			}
 		}

@@ -159,10 +159,10 @@ namespace pridaLia.iTSync_Core.Core
 		private void searchShallow(string[] split)
 		{
 			// Example: "C:\a\b\c\d\song.mp3" has 6 segments; the loop runs only for cnt 1, adding
-			// "C:\a\b\c\d". Paths with 5 or fewer segments add nothing.
+			// "C:\a\b\c\d". Shorter paths add only the track's own folder.
 			startPoint = split[split.Length -1] == "" ? 2 : 1;  // Empty one added at the end because path ends with '\'
 
-			for (int cnt = startPoint; cnt < (split.Length - 4); cnt++)
+			for (int cnt = startPoint; cnt < Math.Max(split.Length - 4, startPoint + 1); cnt++)
 			{
 				location = String.Join(@"\", split, 0, (split.Length - cnt));
 
@@ -182,7 +182,7 @@ namespace pridaLia.iTSync_Core.Core
 			// subfolders added.
 			startPoint = split[split.Length - 1] == "" ? 2 : 1;  // Empty one added at the end because path ends with '\'
 			
-			for (int cnt = startPoint; cnt < (split.Length - 4); cnt++)
+			for (int cnt = startPoint; cnt < Math.Max(split.Length - 4, startPoint + 1); cnt++)
 			{
 				location = String.Join(@"\", split, 0, (split.Length - cnt));
 
@@ -192,9 +192,10 @@ namespace pridaLia.iTSync_Core.Core
 
 					// Listing the drive root, the profile folders or Program Files would pull in
 					// large unrelated trees. Comparison is lowercase because those values were
-					// lowercased.
+					// lowercased. A folder that was moved or deleted is not listed.
 					if (location.ToLower() != rootDrive && location.ToLower() != docAndSettings
-						&& location.ToLower() != progFiles && location.ToLower() != docAndSettingsName)
+						&& location.ToLower() != progFiles && location.ToLower() != docAndSettingsName
+						&& Directory.Exists(location))
 						foreach (string dir in Directory.GetDirectories(location))
 							if (!this.uniqueiTunesLocations.Contains(dir))
 								this.uniqueiTunesLocations.Add(dir);
@@ -234,7 +235,7 @@ namespace pridaLia.iTSync_Core.Core
 			startPoint = split[split.Length - 1] == "" ? 2 : 1;  // Empty one added at the end because path ends with '\'
 		
 		
-			for (int cnt = startPoint; cnt < (split.Length - 4); cnt++)
+			for (int cnt = startPoint; cnt < Math.Max(split.Length - 4, startPoint + 1); cnt++)
 			{
 				location = String.Join(@"\", split, 0, (split.Length - cnt));
 
@@ -243,7 +244,8 @@ namespace pridaLia.iTSync_Core.Core
 					this.uniqueiTunesLocations.Add(location);
 
 					if (location.ToLower() != rootDrive && location.ToLower() != docAndSettings
-						&& location.ToLower() != progFiles && location.ToLower() != docAndSettingsName)
+						&& location.ToLower() != progFiles && location.ToLower() != docAndSettingsName
+						&& Directory.Exists(location))
 						this.dirSearch(location);
 				}
 			}
@@ -256,8 +258,18 @@ namespace pridaLia.iTSync_Core.Core
 		private void dirSearch(string rootDir)
 		{
 			// Recurses even into folders already listed, so overlapping roots are walked again. An
-			// unreadable folder throws and ends the whole search through the caller's catch.
-			foreach (string str in Directory.GetDirectories(rootDir))
+			// unreadable folder is skipped with its subfolders.
+			string[] subDirs;
+			try
+			{
+				subDirs = Directory.GetDirectories(rootDir);
+			}
+			catch (UnauthorizedAccessException)
+			{
+				return;
+			}
+
+			foreach (string str in subDirs)
 			{
 				if (!this.uniqueiTunesLocations.Contains(str))
 					this.uniqueiTunesLocations.Add(str);

@@ -35,9 +35,8 @@ namespace pridaLia.iTSync_Core.General
 			historyLog = programConfigLoc + historyLogName;
 			desktopLoc = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 			errorLog = new StringBuilder();
-			// Taken from the working directory when this class is first used, so it depends on
-			// where the process was started.
-			iTSyncAppFolder = Environment.CurrentDirectory;
+			// The folder the program runs from, wherever it was started.
+			iTSyncAppFolder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
 			iTSyncSystem = iTSyncAppFolder + @"\System";
 
 			//variables for error logs

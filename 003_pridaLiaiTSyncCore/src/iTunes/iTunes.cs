@@ -604,11 +604,13 @@ namespace pridaLia.iTSync_Core.iTunes
 								{
 									//when we get here we have found the track
 									//now we need to delete it and get the recuovered space
-									freedSpace += playlist.Tracks.get_Item (foundTrack.Index).Size;
+									// The size is counted only once the delete succeeded.
+									double trackSize = playlist.Tracks.get_Item (foundTrack.Index).Size;
 									// Reaches the track again through its index in the playlist,
 									// so the delete acts on this playlist's entry, not on the
 									// search result.
 									playlist.Tracks.get_Item (foundTrack.Index).Delete();
+									freedSpace += trackSize;
 									//this method is a success
 									myRetVal = true;
 									//we have found the track so break out
