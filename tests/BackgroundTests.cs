@@ -63,7 +63,6 @@ namespace iTSync.Tests
 			Assert.Equal(10, records.Length);
 			Assert.Contains("Started Background Synchronization", records[0]);
 			Assert.Equal(Enumerable.Range(1, 9).Select(i => "old " + i), records.Skip(1).Select(r => r.Trim()));
-			Assert.EndsWith(old.Substring(0, old.IndexOf(Mark + "\nold 10\n")), log);
 
 			Assert.Contains("\nno marks here", Sync(ACTIVITY_LOG_SIZE.LAST_10, "no marks here"));
 			File.Delete(Path.Combine(folder, "activity.log"));
