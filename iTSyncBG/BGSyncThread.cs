@@ -37,7 +37,7 @@ namespace pridaLia.iTSyncBG
 		/// </summary>
 		public BGSyncThread(SyncSearchDepth searchDepth, string[] searchFileTypes, string[] searchDirs
 			, string activityLogLocation, ACTIVITY_LOG_SIZE activityLogSize
-			, int mimimumFileSizeToAdd 
+			, int minimumFileSizeToAdd 
 			, bool removeDeadTracksFirst)
 		{
 			_searchDepth = searchDepth;
@@ -47,7 +47,7 @@ namespace pridaLia.iTSyncBG
 			_activityLogSize = activityLogSize;
 			// For example, 2 becomes 2,000,000, and a track must be strictly larger than that to
 			// be added.
-			_minimumFileSizeToAdd = ConvertFileSize(mimimumFileSizeToAdd);
+			_minimumFileSizeToAdd = ConvertFileSize(minimumFileSizeToAdd);
 			_removeDeadTracksFirst = removeDeadTracksFirst;
 			
 			// Each instance opens its own library connection, and it is kept for every run.
@@ -86,7 +86,7 @@ namespace pridaLia.iTSyncBG
 		#endregion
 
 		#region Events
-		public delegate void StatusUpdateHandler(object iTSyncBG, string status);
+		public delegate void StatusUpdateHandler(object sender, string status);
 		public event StatusUpdateHandler OnStatusUpdate;
 		#endregion
 		#region Public Methods
@@ -326,8 +326,8 @@ namespace pridaLia.iTSyncBG
 		{
 			if (_activityLogSize != ACTIVITY_LOG_SIZE.NONE)
 			{
-				string shortDeliminator = "\n\n*******New Activity Record*******\n";
-				string longDeliminator = "*******New Activity Record*******";
+				string recordHeader = "\n\n*******New Activity Record*******\n";
+				string recordMark = "*******New Activity Record*******";
 				string prevLogEntries = "";
 
 				StringBuilder logEntriesToLeave = new StringBuilder();
@@ -344,8 +344,8 @@ namespace pridaLia.iTSyncBG
 					int i = 1;
 					int length = prevLogEntries.Length;
 					int count = 0;
-					int length1 = 0;
-					int keepToSkipLength = GetLogSize(_activityLogSize);
+					int searchLength = 0;
+					int recordsToKeep = GetLogSize(_activityLogSize);
 
 					if (_activityLogSize == ACTIVITY_LOG_SIZE.UNLIMITED)
 					{
@@ -354,14 +354,14 @@ namespace pridaLia.iTSyncBG
 					}
 					else
 					{
-						// Keeps at most keepToSkipLength-1 previous runs, so with the new one
-						// there are keepToSkipLength in total. For example, LAST_10 keeps 9 old
+						// Keeps at most recordsToKeep-1 previous runs, so with the new one
+						// there are recordsToKeep in total. For example, LAST_10 keeps 9 old
 						// records plus the current one. The first chunk is the text before the
 						// first marker, so it is counted too.
-						while ((i <= length) && (count < keepToSkipLength))
+						while ((i <= length) && (count < recordsToKeep))
 						{
-							length1 = length - i;
-							int indexOfNextLogEntry = prevLogEntries.IndexOf(longDeliminator, i, length1);
+							searchLength = length - i;
+							int indexOfNextLogEntry = prevLogEntries.IndexOf(recordMark, i, searchLength);
 							// When no further marker is found, any partial copy is discarded and
 							// the whole old log is kept unchanged.
 							if (indexOfNextLogEntry == -1)
@@ -375,8 +375,8 @@ namespace pridaLia.iTSyncBG
 							}
 							else
 							{
-								int length2 = indexOfNextLogEntry - (i - 1);
-								logEntriesToLeave.Append(prevLogEntries.Substring(i - 1, length2));
+								int recordLength = indexOfNextLogEntry - (i - 1);
+								logEntriesToLeave.Append(prevLogEntries.Substring(i - 1, recordLength));
 								i = indexOfNextLogEntry + 1;
 								count++;
 							}
@@ -386,16 +386,16 @@ namespace pridaLia.iTSyncBG
 				}
 				using (System.IO.TextWriter writer = new System.IO.StreamWriter(this._activityLogLocation, false))
 				{
-					writer.Write(shortDeliminator);
+					writer.Write(recordHeader);
 					writer.Write(message);
 					writer.Write(logEntriesToLeave);
 				}
 			}
 		}
 
-		private void UpdateStatus(int status)
+		private void UpdateStatus(int percent)
 		{
-			string message = "iTSyncBG: Synchronization in progress: " + status + "% complete.";
+			string message = "iTSyncBG: Synchronization in progress: " + percent + "% complete.";
 			// Raised on the worker thread, so Windows Forms handlers must marshal to the UI
 			// thread.
 			if ( OnStatusUpdate != null)

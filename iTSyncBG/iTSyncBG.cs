@@ -16,10 +16,10 @@ namespace pridaLia.iTSyncBG
 		private System.Windows.Forms.NotifyIcon notifyIcon1;
 		private System.Windows.Forms.ContextMenu contextMenu1;
 		private System.Windows.Forms.MenuItem mnuPreferences;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MenuItem mnuSeparator2;
 		private System.Windows.Forms.MenuItem mnuExit;
 		private System.Windows.Forms.MenuItem mnuActivityLog;
-		private System.Windows.Forms.MenuItem menuItem5;
+		private System.Windows.Forms.MenuItem mnuSeparator1;
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.MenuItem mnuAbout;
 		private Settings settings;
@@ -122,10 +122,10 @@ namespace pridaLia.iTSyncBG
 			this.notifyIcon1 = new System.Windows.Forms.NotifyIcon(this.components);
 			this.contextMenu1 = new System.Windows.Forms.ContextMenu();
 			this.mnuActivityLog = new System.Windows.Forms.MenuItem();
-			this.menuItem5 = new System.Windows.Forms.MenuItem();
+			this.mnuSeparator1 = new System.Windows.Forms.MenuItem();
 			this.mnuAbout = new System.Windows.Forms.MenuItem();
 			this.mnuPreferences = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.mnuSeparator2 = new System.Windows.Forms.MenuItem();
 			this.mnuExit = new System.Windows.Forms.MenuItem();
 			// 
 			// notifyIcon1
@@ -139,10 +139,10 @@ namespace pridaLia.iTSyncBG
 			// 
 			this.contextMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						 this.mnuActivityLog,
-																						 this.menuItem5,
+																						 this.mnuSeparator1,
 																						 this.mnuAbout,
 																						 this.mnuPreferences,
-																						 this.menuItem2,
+																						 this.mnuSeparator2,
 																						 this.mnuExit});
 			// 
 			// mnuActivityLog
@@ -151,10 +151,10 @@ namespace pridaLia.iTSyncBG
 			this.mnuActivityLog.Text = "View Activity Log";
 			this.mnuActivityLog.Click += new System.EventHandler(this.mnuActivityLog_Click);
 			// 
-			// menuItem5
+			// mnuSeparator1
 			// 
-			this.menuItem5.Index = 1;
-			this.menuItem5.Text = "-";
+			this.mnuSeparator1.Index = 1;
+			this.mnuSeparator1.Text = "-";
 			// 
 			// mnuAbout
 			// 
@@ -168,10 +168,10 @@ namespace pridaLia.iTSyncBG
 			this.mnuPreferences.Text = "Preferences";
 			this.mnuPreferences.Click += new System.EventHandler(this.mnuPreferences_Click);
 			// 
-			// menuItem2
+			// mnuSeparator2
 			// 
-			this.menuItem2.Index = 4;
-			this.menuItem2.Text = "-";
+			this.mnuSeparator2.Index = 4;
+			this.mnuSeparator2.Text = "-";
 			// 
 			// mnuExit
 			// 
@@ -189,7 +189,7 @@ namespace pridaLia.iTSyncBG
 			this.Opacity = 0;
 			this.ShowInTaskbar = false;
 			this.Text = "iTSyncBG";
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.BGForm1_Closing);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.iTSyncBG_Closing);
 
 		}
 		#endregion
@@ -251,7 +251,7 @@ namespace pridaLia.iTSyncBG
 
 		private void LoadProgramSettings()
 		{
-			string [] arrFileTypes = null;
+			string [] entries = null;
 			const string delimStr = "\\";
 			char[] delimiter = delimStr.ToCharArray();
 
@@ -277,16 +277,16 @@ namespace pridaLia.iTSyncBG
 					// Saved strings end with a delimiter, so "mp3\wav\" splits into "mp3", "wav"
 					// and "". The empty last slot is replaced with null, which marks the end of
 					// the list.
-					arrFileTypes = searchTypes.Split(delimiter);
-					arrFileTypes.CopyTo(this.prefOptions.searchFileTypes, 0);
-					this.prefOptions.searchFileTypes[arrFileTypes.Length - 1] = null;
+					entries = searchTypes.Split(delimiter);
+					entries.CopyTo(this.prefOptions.searchFileTypes, 0);
+					this.prefOptions.searchFileTypes[entries.Length - 1] = null;
 				}
 
 				if (searchDirs != string.Empty)
 				{
-					arrFileTypes = searchDirs.Split('&');
-					arrFileTypes.CopyTo(this.prefOptions.searchDirectories, 0);
-					this.prefOptions.searchDirectories[arrFileTypes.Length - 1] = null;
+					entries = searchDirs.Split('&');
+					entries.CopyTo(this.prefOptions.searchDirectories, 0);
+					this.prefOptions.searchDirectories[entries.Length - 1] = null;
 				}
 			}
 			catch(Exception)
@@ -299,7 +299,7 @@ namespace pridaLia.iTSyncBG
 		// the main synchronization process (iTSync.exe)
 		private void LoadMainProgramSettings()
 		{
-			string [] arrFileTypes = null;
+			string [] entries = null;
 			const string delimStr = "\\";
 			char[] delimiter = delimStr.ToCharArray();
 
@@ -315,17 +315,17 @@ namespace pridaLia.iTSyncBG
 				//Fill the file types.
 				if (searchTypes != string.Empty)
 				{
-					arrFileTypes = searchTypes.Split(delimiter);
+					entries = searchTypes.Split(delimiter);
 					
 					//Account for empty spaces in array split
 					int x = 0;
 					// Empty pieces are dropped and the rest are packed from index 0, then null
 					// closes the list at x.
-					for (int i=0; i<arrFileTypes.Length; i++)
+					for (int i=0; i<entries.Length; i++)
 					{
-						if (arrFileTypes[i] != "")
+						if (entries[i] != "")
 						{
-							this.mainPrefOptions.searchFileTypes[x++] = arrFileTypes[i];
+							this.mainPrefOptions.searchFileTypes[x++] = entries[i];
 						}
 					}
 					
@@ -334,15 +334,15 @@ namespace pridaLia.iTSyncBG
 
 				if (searchDirs != string.Empty)
 				{
-					arrFileTypes = searchDirs.Split('&');
+					entries = searchDirs.Split('&');
 
 					//Account for empty spaces in array split
 					int x = 0;
-					for (int i=0; i<arrFileTypes.Length; i++)
+					for (int i=0; i<entries.Length; i++)
 					{
-						if (arrFileTypes[i] != "")
+						if (entries[i] != "")
 						{
-							this.mainPrefOptions.searchDirectories[x++] = arrFileTypes[i];
+							this.mainPrefOptions.searchDirectories[x++] = entries[i];
 						}
 					}
 					this.mainPrefOptions.searchDirectories[x] = null;
@@ -439,7 +439,7 @@ namespace pridaLia.iTSyncBG
 			this.Close();
 		}
 
-		private void BGForm1_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		private void iTSyncBG_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			// bgThread and syncTimer are null when the constructor's setup failed.
 			if (bgThread != null && bgThread.Running)
@@ -477,7 +477,7 @@ namespace pridaLia.iTSyncBG
 
 
 		#region Event Handlers
-		private void bgThread_OnStatusUpdate(Object iTSyncBG, string status)
+		private void bgThread_OnStatusUpdate(Object sender, string status)
 		{
 			notifyIcon1.Text = status;
 		}

@@ -204,7 +204,7 @@ namespace pridaLia.iTSync_Core.Core
 		}
 
 		/// <summary>
-		/// Special search for MyMusikk folder
+		/// Special search for the My Music folder
 		/// because iTunes has taken quite a detour around
 		/// this folder in a default install.
 		/// </summary>
@@ -311,10 +311,10 @@ namespace pridaLia.iTSync_Core.Core
 
 				foreach (string uniqueFolder in uniqueiTunesLocations)
 				{
-					DirectoryInfo dirtoSearch = new DirectoryInfo(uniqueFolder);
+					DirectoryInfo dirToSearch = new DirectoryInfo(uniqueFolder);
 					progBar++;
 
-					if (!dirtoSearch.Exists)
+					if (!dirToSearch.Exists)
 					{
 						cntMissDirectories++;
 						missingDirectories.Add(uniqueFolder);
@@ -331,7 +331,7 @@ namespace pridaLia.iTSync_Core.Core
 							if (filter.Length <= 1)
 								break;
 
-							foreach (FileInfo fInfo in dirtoSearch.GetFiles(filter))
+							foreach (FileInfo fInfo in dirToSearch.GetFiles(filter))
 							{
 								trackInformation                     = new TrackInfo();
 
@@ -394,8 +394,8 @@ namespace pridaLia.iTSync_Core.Core
 		/// <returns></returns>
 		public ArrayList findMissingSongs(ref int missSongCount, IWaitCallback callback, ref ArrayList playlistToCompare, ref ArrayList playlistToSearch, IComparer compare, ref double freedSpace)
 		{
-			TrackInfo    trackToompare;
-			ArrayList    tracksMissingTracks = new ArrayList();	// Needed to find dead tracks if user wants to remove missing tracks afterwards.
+			TrackInfo    trackToCompare;
+			ArrayList    missingTracks = new ArrayList();	// Needed to find dead tracks if user wants to remove missing tracks afterwards.
 
 			try
 			{
@@ -407,24 +407,24 @@ namespace pridaLia.iTSync_Core.Core
 
 				for (int j = 0; j < playlistToCompare.Count; j++)
 				{
-					trackToompare = (TrackInfo) playlistToCompare[j];
+					trackToCompare = (TrackInfo) playlistToCompare[j];
 
 					// A negative result means no match under the comparer. These tracks are
 					// flagged with show and their sizes added to freedSpace.
-					if (playlistToSearch.BinarySearch(trackToompare, compare) < 0)
+					if (playlistToSearch.BinarySearch(trackToCompare, compare) < 0)
 					{
-						trackToompare.show = true;
-						freedSpace         = freedSpace + trackToompare.size;
+						trackToCompare.show = true;
+						freedSpace         = freedSpace + trackToCompare.size;
 						// TrackInfo is written back so the change to show is kept in the list.
-						playlistToCompare[j] = trackToompare;
+						playlistToCompare[j] = trackToCompare;
 						missSongCount++;
-						tracksMissingTracks.Add(trackToompare);
+						missingTracks.Add(trackToCompare);
 					}
 					#region Update Progress Bar
 					if (callback.IsAborting)
-						return tracksMissingTracks;
+						return missingTracks;
 #endregion
-					if (callback.IsAborting) return tracksMissingTracks;
+					if (callback.IsAborting) return missingTracks;
 					callback.StepTo(j);
 					System.Threading.Thread.Sleep(1);
 				}
@@ -433,7 +433,7 @@ namespace pridaLia.iTSync_Core.Core
 			{
 				SyncGlobals.errorLog.Append(e.ToString() + "\n" + e.StackTrace);
 			}
-			return tracksMissingTracks;
+			return missingTracks;
 		}
 
 		public ArrayList findMissingSongs(ref int missSongCount, IWaitCallback callback, ref ArrayList playlistToCompare, ref ArrayList playlistToSearch, IComparer compare)

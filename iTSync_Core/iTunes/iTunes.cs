@@ -70,7 +70,7 @@ namespace pridaLia.iTSync_Core.iTunes
 		public ArrayList GetUserPlaylistCollection()
 		{
 			// Only names are returned, not playlist objects, so callers keep no COM references.
-			ArrayList MyCollection = new ArrayList();
+			ArrayList playlistNames = new ArrayList();
 
 			//access the Playlist collection
 			IITPlaylistCollection playlists = iTunesApp.LibrarySource.Playlists;
@@ -86,12 +86,12 @@ namespace pridaLia.iTSync_Core.iTunes
 					// the Smart property.
 					if (userPlaylist.Smart == false)
 					{
-						MyCollection.Add (playlist.Name);
+						playlistNames.Add (playlist.Name);
 					}
 				}	//end if
 			}	//end foreach
 
-			return MyCollection;
+			return playlistNames;
 		}//end fn
 		/// <summary>
 		/// Add a track to the playlist
@@ -149,7 +149,7 @@ namespace pridaLia.iTSync_Core.iTunes
 		public ArrayList GetTracksFromPlaylist(int playlistIndex)
 		{
 			// Lists only names, so two tracks with the same name show up as two identical entries.
-			ArrayList MyTracks = new ArrayList();
+			ArrayList trackNames = new ArrayList();
 
 			//get the playlist numeber
 			IITPlaylist playlist = iTunesApp.LibrarySource.Playlists.get_Item (playlistIndex);
@@ -157,10 +157,10 @@ namespace pridaLia.iTSync_Core.iTunes
 			//get the track info
 			foreach(IITTrack track in playlist.Tracks)
 			{
-				MyTracks.Add (track.Name);
+				trackNames.Add (track.Name);
 			}//end foreach
 
-			return MyTracks;
+			return trackNames;
 		}//end fn
 
 		/// <summary>

@@ -43,9 +43,9 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
 			// Starts empty so the finished handler still gets a non-null list when the search is
 			// stopped, fails or finds no iPod.
 			System.Collections.ArrayList duplicates = new System.Collections.ArrayList();
-			System.Collections.ArrayList trackIds = new System.Collections.ArrayList();
+			System.Collections.ArrayList iPodTracks = new System.Collections.ArrayList();
 			double freeSpace = 0.0;
-			double size = 0.0;
+			double capacity = 0.0;
 			int numDups = 0;
 			int numSongsWithDup = 0;
 			Double sizeOfDup = 0.0;
@@ -79,7 +79,7 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
 					return;
 				}
 
-				_itunes.GetiPodTracks(ref trackIds, wait);
+				_itunes.GetiPodTracks(ref iPodTracks, wait);
 				
 				if (wait.IsAborting)
 					throw new UserStoppedThreadException();
@@ -88,7 +88,7 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
 				wait.SetRange(0, 1);
 				wait.SetText("Preparing to search");
 				wait.StepTo(1);
-				found = new Duplicates(trackIds, _dupCriteria);
+				found = new Duplicates(iPodTracks, _dupCriteria);
 				wait.SetText("Finding all duplicates");
 				found.searchPlaylist(wait);
 					
@@ -99,7 +99,7 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
 				// The three counters are filled by reference; they stay zero if this call is never
 				// reached.
 				duplicates = found.getDuplicates(ref numDups, ref numSongsWithDup, ref sizeOfDup);
-				freeSpace = _itunes.iPodInfo(ref size);
+				freeSpace = _itunes.iPodInfo(ref capacity);
 
 				if (wait.IsAborting)
 					throw new UserStoppedThreadException();
@@ -109,7 +109,7 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
 				logString.Append("Number of Unique Duplicates Found: " + numSongsWithDup + Environment.NewLine);
 				logString.Append("Total Number of Duplicates Found: " + numDups + Environment.NewLine);
 				logString.Append("Space to be freed: " + iTSync_Core.General.SyncGlobals.convertSizeToString(sizeOfDup) + Environment.NewLine);
-				logString.Append("iPod capacity: " + iTSync_Core.General.SyncGlobals.convertSizeToString(size) + Environment.NewLine);
+				logString.Append("iPod capacity: " + iTSync_Core.General.SyncGlobals.convertSizeToString(capacity) + Environment.NewLine);
 				logString.Append("iPod free space before removing duplicates: " + iTSync_Core.General.SyncGlobals.convertSizeToString(freeSpace) + Environment.NewLine);
 
 
