@@ -114,8 +114,7 @@ namespace pridaLia.iTSyncBG
 		private int ConvertFileSize(int sizeEnum)
 			{
 			// Multiplies by 1,000,000 with no overflow check, so values above 2147 overflow int.
-			int sizeInBits = sizeEnum * 1000000;
-			return sizeInBits;
+			return sizeEnum * 1000000;
 			}
 
 		private void ChangeThreadState(bool running)
@@ -200,8 +199,7 @@ namespace pridaLia.iTSyncBG
 									+ System.Environment.NewLine);
 				}
 
-				SortByLocationClass sortByNumber = new SortByLocationClass();
-				lclTracks = sync.findMissingSongs(ref numNotFoundSongs, _wait, ref plTracks, ref itunesTracks, sortByNumber);
+				lclTracks = sync.findMissingSongs(ref numNotFoundSongs, _wait, ref plTracks, ref itunesTracks, new SortByLocationClass());
 
 				UpdateStatus(45);
 

@@ -252,8 +252,6 @@ namespace pridaLia.iTSyncBG
 		private void LoadProgramSettings()
 		{
 			string [] entries = null;
-			const string delimStr = "\\";
-			char[] delimiter = delimStr.ToCharArray();
 
 			//Load last used window settings.
 			try
@@ -264,7 +262,7 @@ namespace pridaLia.iTSyncBG
 					settings.GetValue("Options", "fileSizesToAdd"), true);
 				this.prefOptions.logSize = (ACTIVITY_LOG_SIZE)Enum.Parse(prefOptions.logSize.GetType(),
 					settings.GetValue("Options", "logSize"), true);
-				this.prefOptions.searchDepth = (pridaLia.iTSync_Core.General.SyncSearchDepth)Enum.Parse(prefOptions.searchDepth.GetType(),
+				this.prefOptions.searchDepth = (SyncSearchDepth)Enum.Parse(prefOptions.searchDepth.GetType(),
 					settings.GetValue("Options", "searchDepth"), true);
 				this.prefOptions.removeDeadTracksFirst = Boolean.Parse(settings.GetValue("Options", "removeDeadTracksFirst"));
 
@@ -277,7 +275,7 @@ namespace pridaLia.iTSyncBG
 					// Saved strings end with a delimiter, so "mp3\wav\" splits into "mp3", "wav"
 					// and "". The empty last slot is replaced with null, which marks the end of
 					// the list.
-					entries = searchTypes.Split(delimiter);
+					entries = searchTypes.Split('\\');
 					entries.CopyTo(this.prefOptions.searchFileTypes, 0);
 					this.prefOptions.searchFileTypes[entries.Length - 1] = null;
 				}
@@ -300,13 +298,11 @@ namespace pridaLia.iTSyncBG
 		private void LoadMainProgramSettings()
 		{
 			string [] entries = null;
-			const string delimStr = "\\";
-			char[] delimiter = delimStr.ToCharArray();
 
 			//Load last used window settings.
 			try
 			{
-				this.mainPrefOptions.searchDepth = (pridaLia.iTSync_Core.General.SyncSearchDepth)Enum.Parse(prefOptions.searchDepth.GetType(),
+				this.mainPrefOptions.searchDepth = (SyncSearchDepth)Enum.Parse(prefOptions.searchDepth.GetType(),
 					mainSettings.GetValue("Options", "searchDepth"), true);
 
 				string searchTypes = mainSettings.GetValue("Options", "searchFileTypes");
@@ -315,7 +311,7 @@ namespace pridaLia.iTSyncBG
 				//Fill the file types.
 				if (searchTypes != string.Empty)
 				{
-					entries = searchTypes.Split(delimiter);
+					entries = searchTypes.Split('\\');
 					
 					//Account for empty spaces in array split
 					int x = 0;
@@ -368,7 +364,7 @@ namespace pridaLia.iTSyncBG
 				settings.SetValue("Options", "removeDeadTracksFirst", prefOptions.removeDeadTracksFirst.ToString());	
 
 				//Fill the file types.
-				for (int i=0; i < 100; i++)
+				for (int i=0; i < SyncGlobals.SIZE_OF_SEARCH_ARRAY; i++)
 				{
 					if (this.prefOptions.searchFileTypes[i] != null)
 					{

@@ -68,12 +68,10 @@ namespace pridaLia.iTSync_Core.Core
 			callback.SetRange(0, _iTunesTracks.Count);
 
 			//sort the list by song name. useful for organizing duplicates
-			SortBySongNameClass myClass;
-			myClass = new SortBySongNameClass();
 			// Sorting by name first is what lets the scan below treat a run of adjacent equal
 			// names as the only candidates, so each criteria method only compares tracks inside
 			// one name group.
-			_iTunesTracks.Sort(myClass);
+			_iTunesTracks.Sort(new SortBySongNameClass());
 
 			// Stops one short of the end because a group needs at least two tracks; the last track
 			// can only join a group started earlier.

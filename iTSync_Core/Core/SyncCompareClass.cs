@@ -17,7 +17,7 @@ namespace pridaLia.iTSync_Core.Core
 
 			// Splits on both separators, so library paths and iPod name/playlist locations are
 			// handled alike.
-			string [] parts  =  (trkInfo1.location).Split (new char[]{'\\', '/'});
+			string [] parts  =  trkInfo1.location.Split (new char[]{'\\', '/'});
 			string fileName = string.Empty;
 			//this is just a safty net
 			if ( parts[parts.Length-1] != "")

@@ -71,8 +71,8 @@ namespace pridaLia.iTSync_Core.Core
 				// for comparison. Example: "C:\Documents and Settings\Bob\My Documents" gives
 				// "c:\documents and settings" and "c:\documents and settings\bob".
 				split                  = docAndSettings.Split(envPath);
-				docAndSettings         = String.Join((@"\").ToString(), split, 0, 2).ToLower();
-				docAndSettingsName     = String.Join((@"\").ToString(), split, 0, 3).ToLower();
+				docAndSettings         = String.Join(@"\", split, 0, 2).ToLower();
+				docAndSettingsName     = String.Join(@"\", split, 0, 3).ToLower();
 
 				// The drive is taken from the Program Files path, e.g. "c:\program files" gives
 				// "c:".
@@ -129,7 +129,7 @@ namespace pridaLia.iTSync_Core.Core
 				// Program Files or Personal folder if the failure came before the track loop.
 				SyncGlobals.errorLog.Append(e.ToString() + "\n Searching Depth: " +
 											searchDepth + "\nFailed on: " +
-											String.Join((@"/").ToString(),
+											String.Join(@"/",
 											split));
 			}
 		}
@@ -288,8 +288,7 @@ namespace pridaLia.iTSync_Core.Core
 		public int createMyPlaylist(IWaitCallback callback, ref ArrayList myPlaylist, ref ArrayList iTunesTracks, string[] searchFileTypes, SyncSearchDepth searchDepth, string[] searchDirs)
 		{
 			string filter = null;
-			int progBar   = 0,
-				max       = 100;
+			int progBar   = 0;
 
 			TrackInfo trackInformation;
 
@@ -322,9 +321,9 @@ namespace pridaLia.iTSync_Core.Core
 					else
 					{
 						// searchFileTypes must hold entries like ".mp3". A null or empty entry
-						// makes the filter just "*" and ends the loop. Without one, more than 100
-						// entries are never read and a shorter array throws.
-						for(int i = 0; i < max; i++)
+						// makes the filter just "*" and ends the loop. Without one, entries past
+						// SIZE_OF_SEARCH_ARRAY are never read and a shorter array throws.
+						for(int i = 0; i < SyncGlobals.SIZE_OF_SEARCH_ARRAY; i++)
 						{ 
 							filter = "*" + searchFileTypes[i];
 
@@ -424,7 +423,6 @@ namespace pridaLia.iTSync_Core.Core
 					if (callback.IsAborting)
 						return missingTracks;
 #endregion
-					if (callback.IsAborting) return missingTracks;
 					callback.StepTo(j);
 					System.Threading.Thread.Sleep(1);
 				}

@@ -42,8 +42,8 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
 			Duplicates found;
 			// Starts empty so the finished handler still gets a non-null list when the search is
 			// stopped, fails or finds no iPod.
-			System.Collections.ArrayList duplicates = new System.Collections.ArrayList();
-			System.Collections.ArrayList iPodTracks = new System.Collections.ArrayList();
+			ArrayList duplicates = new ArrayList();
+			ArrayList iPodTracks = new ArrayList();
 			double freeSpace = 0.0;
 			double capacity = 0.0;
 			int numDups = 0;
@@ -108,24 +108,24 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
 				logString.Append("Finished!" + Environment.NewLine);
 				logString.Append("Number of Unique Duplicates Found: " + numSongsWithDup + Environment.NewLine);
 				logString.Append("Total Number of Duplicates Found: " + numDups + Environment.NewLine);
-				logString.Append("Space to be freed: " + iTSync_Core.General.SyncGlobals.convertSizeToString(sizeOfDup) + Environment.NewLine);
-				logString.Append("iPod capacity: " + iTSync_Core.General.SyncGlobals.convertSizeToString(capacity) + Environment.NewLine);
-				logString.Append("iPod free space before removing duplicates: " + iTSync_Core.General.SyncGlobals.convertSizeToString(freeSpace) + Environment.NewLine);
+				logString.Append("Space to be freed: " + SyncGlobals.convertSizeToString(sizeOfDup) + Environment.NewLine);
+				logString.Append("iPod capacity: " + SyncGlobals.convertSizeToString(capacity) + Environment.NewLine);
+				logString.Append("iPod free space before removing duplicates: " + SyncGlobals.convertSizeToString(freeSpace) + Environment.NewLine);
 
 
 			}
 
-			catch (UserStoppedThreadException e)
+			catch (UserStoppedThreadException)
 			{
 				logString.Append("Process stopped by user" + Environment.NewLine);
 			}
 
-			catch (ThreadAbortException e)
+			catch (ThreadAbortException)
 			{
 				//log nothing
 			}
 
-			catch (ThreadInterruptedException e)
+			catch (ThreadInterruptedException)
 			{
 				//log nothing
 			}

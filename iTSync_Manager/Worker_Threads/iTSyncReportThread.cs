@@ -106,7 +106,7 @@ namespace pridaLia.iTSync_Manager.Worker_Threads
                 }
 
                 //Add dashes here
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < columns.Length; i++)
                 {
                     // The dash line is the sum of all seven widths; it leaves out the fixed
                     // 20-character count column, so it is shorter than a table row.
