@@ -67,7 +67,7 @@ namespace pridaLia.iTSync_Core.General
 		public int dupCategory;
 
 		/// <summary>
-		/// No shown code reads or writes this field.
+		/// Set on a track that a search marks: a duplicate, or a file that the library lacks.
 		/// </summary>
 		public bool show;
 	}
